@@ -1,0 +1,25 @@
+using System;
+
+namespace CyreZo
+{
+    public class ZMException : Exception
+    {
+        public int Code { get; private set; }
+
+        public ZMException(int code, string message) : this(code, message, null)
+        {
+        }
+
+        public ZMException(int code, string message, Exception inner) : base(message, inner)
+        {
+            Code = code;
+        }
+    }
+
+    public class ConnectionException : ZMException
+    {
+        public ConnectionException(int code, string message, Exception inner) : base(code, message, inner)
+        {
+        }
+    }
+}
