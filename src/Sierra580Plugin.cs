@@ -66,11 +66,12 @@ namespace CyreZo
                   if (!isCriticalActRunning) {
                     bugHandler.Log(LogInfoLevel.Debug, "Get the Network Status.", "CyreZo");
                     newNetInfo = getNetworkInfo();
-                    // enNewCDMAState is never reset inside the loop. Once it becomes Available, a
-                    // later weak reading does not move it back.
                     if (newNetInfo.rssi > -90) {
                       // Check for the Network RSSI. If > -90, Network is available.
                       enNewCDMAState = NetworkStateType.Available;
+                    }
+                    else {
+                      enNewCDMAState = NetworkStateType.NotConnected;
                     }
                     bugHandler.Log(LogInfoLevel.Information, "newCDMAState" + enNewCDMAState.ToString(), "CyreZo");
                     if (enNewCDMAState == NetworkStateType.Available) {
@@ -424,10 +425,12 @@ namespace CyreZo
         switch (code) {
           case 10202:
             connected = true;
+            cdmaStates.setStatus(CDMAStateType.Connected, true);
             if (rasCon != null) rasCon.GetConnectionInfo(ref curConInfo.IPAddress);
             break;
           default:
             connected = false;
+            cdmaStates.setStatus(CDMAStateType.Connected, false);
             curConInfo.IPAddress = "";
             break;
         }
@@ -516,6 +519,7 @@ namespace CyreZo
       bugHandler = BugsHandler.Instance;
       curNetSelMode = NetworkSelectionMode.Automatic;
       rasCon = new RASConnection("CDMA-Sierra 580 Connection");
+      rasCon.TrafficOccurred += new TrafficOccurredDelegate(onRASTrafficOccurred);
       shutdownDevice = new ManualResetEvent(false);
       curConInfo = new CurrentConnectionInfo();
       curConInfo.IPAddress = "";
@@ -887,6 +891,7 @@ namespace CyreZo
         // skips its work throughout.
         rasCon.ConnectSync("Sierra Wireless AirCard 580 Modem", profileInfo.DialupInformation, profileInfo.UserCredentials);
         returnResult = true;
+        onConnectionStateChanged(10202, "Connected.");
       }
       catch (Exception ex) {
         throw new CyreZo.ConnectionException(10203, "Cannot connect.", ex);

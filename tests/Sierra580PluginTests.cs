@@ -152,4 +152,51 @@ public class Sierra580PluginTests : IDisposable {
     Assert.Equal("network 10603 Device Removed NotConnected", Await("network", 1));
     Assert.Equal("", plugin.LockStatus());
   }
+
+  [Fact]
+  public void ConnectAndDisconnectReportTheConnection() {
+    plugin.OpenDevice();
+    Connect();
+    Assert.Equal("connection 10202", Await("connection", 1));
+    Assert.Equal("127.0.0.1", plugin.ConnectInfo.IPAddress);
+
+    Assert.True(plugin.Disconnect());
+    Assert.Equal("connection 10204", Await("connection", 1));
+    Assert.Equal("", plugin.ConnectInfo.IPAddress);
+
+    Assert.Equal(10205, Assert.Throws<ConnectionException>(() => plugin.Disconnect()).Code);
+    Assert.Equal(10203, Assert.Throws<ConnectionException>(() => plugin.Connect(new Profile())).Code);
+  }
+
+  [Fact]
+  public void TrafficReachesTheHostWhileConnected() {
+    plugin.OpenDevice();
+    Connect();
+    Await("traffic", 5);
+  }
+
+  [Fact]
+  public void NetworkIsFoundGradedAndLost() {
+    Environment.SetEnvironmentVariable("SIERRA580_NETWORK", "Stand-in Telecom");
+    Environment.SetEnvironmentVariable("SIERRA580_RSSI", "-83");
+    plugin.OpenDevice();
+    Assert.Equal("network 10602 Network Available. Available", Await("network", 15));
+    Assert.Equal("signal Two", Await("signal", 5));
+    Assert.Equal(NetworkStateType.Available, plugin.ActiveState);
+
+    Environment.SetEnvironmentVariable("SIERRA580_RSSI", "-95");
+    Assert.Equal("network 10603 Network unavailable. NotConnected", Await("network", 15));
+    Assert.Equal(NetworkStateType.NotConnected, plugin.ActiveState);
+  }
+
+  [Fact]
+  public void IncomingSMSArePolledWhileConnected() {
+    Environment.SetEnvironmentVariable("SIERRA580_NETWORK", "Stand-in Telecom");
+    Environment.SetEnvironmentVariable("SIERRA580_RSSI", "-70");
+    plugin.OpenDevice();
+    Connect();
+    File.WriteAllText(inbox, "3\t5550100\t5550123\t2026-12-01 08:30:15\t8\tPolled\n");
+    Assert.Equal("sms 5550123 Polled", Await("sms", 30));
+    Assert.Empty(File.ReadAllText(inbox));
+  }
 }
