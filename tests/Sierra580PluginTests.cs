@@ -22,7 +22,6 @@ public class Sierra580PluginTests : IDisposable {
     Environment.SetEnvironmentVariable("SIERRA580_INBOX", inbox);
     Environment.SetEnvironmentVariable("SIERRA580_OUTBOX", outbox);
     plugin.DeviceInitialized += (type, code, message) => events.Add("init " + code);
-    plugin.CDMASIMSecurityEventOccurred += (type, code, message) => events.Add("security " + code);
     plugin.NetworkStateChanged += (type, code, message, state) => events.Add("network " + code + " " + message + " " + state);
     plugin.SignalStrengthChanged += (type, level) => events.Add("signal " + level);
     plugin.ConnectionStateChanged += (type, code, message) => events.Add("connection " + code);
@@ -42,7 +41,8 @@ public class Sierra580PluginTests : IDisposable {
   private string Await(string expected, int seconds) {
     DateTime deadline = DateTime.Now.AddSeconds(seconds);
     string next;
-    while (events.TryTake(out next, deadline - DateTime.Now > TimeSpan.Zero ? deadline - DateTime.Now : TimeSpan.Zero)) {
+    TimeSpan left;
+    while ((left = deadline - DateTime.Now) > TimeSpan.Zero && events.TryTake(out next, left)) {
       if (next.StartsWith(expected)) return next;
     }
     throw new TimeoutException("No event " + expected);
