@@ -533,8 +533,8 @@ namespace CyreZo
 
 
     /// <summary>
-    /// A repeat call returns true at once. The lock flags are then left untouched and no
-    /// initialized event is raised.
+    /// A repeat call once the device is ready returns true at once, with the lock flags left
+    /// untouched. After an open that failed or found the modem locked, a call opens it again.
     /// </summary>
     override public bool OpenDevice() {
       bool returnResult = false;
@@ -544,7 +544,7 @@ namespace CyreZo
       uint nStatus = 4;
 
       try {
-        if (openCalled) {
+        if (openCalled && isReady) {
           bugHandler.Log(LogInfoLevel.Information, "Device Already Opened", "CyreZo");
           returnResult = isReady = true;
           isInitialized = true;
@@ -582,8 +582,8 @@ namespace CyreZo
             bugHandler.Log(LogInfoLevel.Information, "rCode : " + rCode.ToString(), "CyreZo");
             if (rCode == SWI_RCODE.SWI_RCODE_OK) {
               bugHandler.Log(LogInfoLevel.Information, "lockStats : " + nStatus.ToString(), "CyreZo");
-              // Status 0 marks the modem as unlocked, yet still raises a security event asking for
-              // credentials.
+              // Status 0 marks the modem as unlocked; status 1 marks it locked and raises a security
+              // event asking for credentials.
               if (nStatus == 0) {
                 bugHandler.Log(LogInfoLevel.Information, "Setting Modem as Un - Locked.", "CyreZo");
                 cdmaStates.setStatus(CDMAStateType.Locked, false);
@@ -591,7 +591,6 @@ namespace CyreZo
                 cdmaStates.setStatus(CDMAStateType.PinRequired, true);
                 bugHandler.Log(LogInfoLevel.Information, "Modem is Un - Locked.", "CyreZo");
                 isModemLock = false;
-                onCDMASIMSecurityEventOccurred(50204, "SIM locked, credentials required.");
               }
               else if (nStatus == 1) {
                 bugHandler.Log(LogInfoLevel.Information, "Setting Modem as Locked.", "CyreZo");
@@ -600,6 +599,7 @@ namespace CyreZo
                 cdmaStates.setStatus(CDMAStateType.PinRequired, true);
                 bugHandler.Log(LogInfoLevel.Information, "Modem is Locked.", "CyreZo");
                 isModemLock = true;
+                onCDMASIMSecurityEventOccurred(50204, "SIM locked, credentials required.");
               }
             }
 
@@ -616,7 +616,7 @@ namespace CyreZo
             bugHandler.Log(LogInfoLevel.Information, "Beginning thread...", "CyreZo");
 
             // The worker thread starts only while the modem is unlocked. A Thread object can be
-            // started only once, so a second start after CloseDevice throws.
+            // started only once, so CloseDevice leaves a new one for the next open.
             if (!cdmaStates.getStatus(CDMAStateType.Locked)) {
               startThread();
               thrdSierra580.Start();
@@ -643,8 +643,8 @@ namespace CyreZo
           #region while objectLocked in progress
 
           isCriticalActRunning = false;
-          // isReady only moves from false to true here. A locked modem opens with true returned
-          // but isReady left false.
+          // isReady only moves from false to true here; CloseDevice clears it. A locked modem opens
+          // with true returned but isReady left false.
           if (!isReady) isReady = isInitialized;
         }
         finally {
@@ -727,6 +727,12 @@ namespace CyreZo
 
           isCriticalActRunning = false;
           openCalled = false;
+          // A later OpenDevice opens the modem again, on a new worker thread and shutdown event.
+          isReady = false;
+          shutdownDevice = new ManualResetEvent(false);
+          thrdSierra580 = new Thread(runSierra580Processes);
+          thrdSierra580.IsBackground = true;
+          rasCon.TrafficOccurred += new TrafficOccurredDelegate(onRASTrafficOccurred);
           GC.Collect();
         }
         finally {
@@ -753,17 +759,19 @@ namespace CyreZo
     }
 
     override public void RefreshDeviceData() {
+      bool objectLocked = false;
       try {
         #region Refresh general properties of the device
 
         // Skipped while another critical operation runs or before the device is ready. The finally
-        // block still clears the flag in that case.
+        // block then leaves the flag to that operation.
         if (!isCriticalActRunning && isReady) {
           Monitor.Enter(this);
           try {
             #region while objectLocked in progress
 
             isCriticalActRunning = true;
+            objectLocked = true;
           }
           finally {
             Monitor.Exit(this);
@@ -796,7 +804,7 @@ namespace CyreZo
         try {
           #region while objectLocked in progress
 
-          isCriticalActRunning = false;
+          if (objectLocked) isCriticalActRunning = false;
         }
         finally {
           Monitor.Exit(this);

@@ -30,11 +30,6 @@ namespace CyreZo
 
         public SWI_TYPE_SMS_DataEncodeType sms_encodingType;
 
-        /// <summary>
-        /// SysInt makes this field pointer-sized, so the native layout differs between 32-bit and
-        /// 64-bit processes.
-        /// </summary>
-        [MarshalAs(UnmanagedType.SysInt)]
         public UInt32 sms_id;
 
 

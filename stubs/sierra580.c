@@ -32,7 +32,7 @@ typedef struct {
 typedef struct {
 	char *from, *to, *body, *date, *time;
 	int32_t priority, encodingType;
-	uintptr_t id;
+	uint32_t id;
 } SmsInfo;
 
 static int opened, locked;

@@ -22,6 +22,7 @@ public class Sierra580PluginTests : IDisposable {
     Environment.SetEnvironmentVariable("SIERRA580_INBOX", inbox);
     Environment.SetEnvironmentVariable("SIERRA580_OUTBOX", outbox);
     plugin.DeviceInitialized += (type, code, message) => events.Add("init " + code);
+    plugin.CDMASIMSecurityEventOccurred += (type, code, message) => events.Add("security " + code);
     plugin.NetworkStateChanged += (type, code, message, state) => events.Add("network " + code + " " + message + " " + state);
     plugin.SignalStrengthChanged += (type, level) => events.Add("signal " + level);
     plugin.ConnectionStateChanged += (type, code, message) => events.Add("connection " + code);
@@ -55,7 +56,8 @@ public class Sierra580PluginTests : IDisposable {
   [Fact]
   public void OpenUnlockedCardInitializesAndReopenReturnsTrue() {
     Assert.True(plugin.OpenDevice());
-    Assert.Equal("init 10006", Await("init", 1));
+    // The first event: no security event comes before it.
+    Assert.Equal("init 10006", Await("", 1));
     Assert.Equal("init 10004", Await("init", 1));
     Assert.Equal(NetworkStateType.NotConnected, plugin.ActiveState);
     Assert.True(plugin.OpenDevice());
@@ -65,9 +67,13 @@ public class Sierra580PluginTests : IDisposable {
   public void OpenLockedCardDoesNotReportReady() {
     Environment.SetEnvironmentVariable("SIERRA580_LOCKED", "1");
     Assert.True(plugin.OpenDevice());
+    Assert.Equal("security 50204", Await("security", 1));
     Assert.Equal("init 10006", Await("init", 1));
     Assert.Throws<TimeoutException>(() => Await("init", 1));
     Assert.Equal("Modem locked", plugin.LockStatus());
+
+    Assert.True(plugin.OpenDevice());
+    Assert.Throws<TimeoutException>(() => Await("init 10004", 1));
   }
 
   [Fact]
@@ -101,8 +107,14 @@ public class Sierra580PluginTests : IDisposable {
     Assert.Equal("5550100", info.hardware_mobileNumber);
     Assert.Equal(10001, info.hardware_prlVersion);
 
-    plugin.RefreshDeviceData();
+    // A refresh while a connect runs is skipped and leaves that operation's flag set, so a second
+    // one is skipped too.
+    plugin.ConnectionStateChanged += (type, code, message) => { plugin.RefreshDeviceData(); plugin.RefreshDeviceData(); };
+    Connect();
     PCCardModem modem = (PCCardModem)plugin.Device;
+    Assert.Null(modem.Name);
+
+    plugin.RefreshDeviceData();
     Assert.Equal("SWI_AIRCARD_AC580", modem.Name);
     Assert.Equal(info.hardware_deviceDescName, modem.DescriptiveName);
     Assert.Equal(info.hardware_imsiNumber, modem.IMEINo);
@@ -146,11 +158,19 @@ public class Sierra580PluginTests : IDisposable {
   }
 
   [Fact]
-  public void CloseDeviceClosesTheCardAndReportsItRemoved() {
+  public void CloseDeviceClosesTheCardAndReportsItRemovedAndOpenOpensItAgain() {
     plugin.OpenDevice();
     Assert.True(plugin.CloseDevice());
     Assert.Equal("network 10603 Device Removed NotConnected", Await("network", 1));
     Assert.Equal("", plugin.LockStatus());
+
+    Environment.SetEnvironmentVariable("SIERRA580_NETWORK", "Stand-in Telecom");
+    Environment.SetEnvironmentVariable("SIERRA580_RSSI", "-70");
+    Assert.True(plugin.OpenDevice());
+    Assert.Equal("Modem un Locked ", plugin.LockStatus());
+    Assert.Equal("network 10602 Network Available. Available", Await("network", 15));
+    Connect();
+    Await("traffic", 5);
   }
 
   [Fact]
