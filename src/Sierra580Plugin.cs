@@ -80,10 +80,10 @@ namespace CyreZo
                         strEquipSvcProvider = newNetInfo.Network_Name;
                         bugHandler.Log(LogInfoLevel.Information, "Network Operator : " + strEquipSvcProvider, "CyreZo");
                         enCurrentCDMAState = enNewCDMAState;
-                        ((Gen25Network)((Gen3Network)curNetwork)).Name = strEquipSvcProvider;
-                        ((Gen25Network)((Gen3Network)curNetwork)).MNC = "";
-                        ((Gen25Network)((Gen3Network)curNetwork)).MCC = "";
-                        ((Gen25Network)((Gen3Network)curNetwork)).SignalStrength = enRssiValue = SignalStrengthType.NoSignal;
+                        ((Gen25Network)curNetwork).Name = strEquipSvcProvider;
+                        ((Gen25Network)curNetwork).MNC = "";
+                        ((Gen25Network)curNetwork).MCC = "";
+                        ((Gen25Network)curNetwork).SignalStrength = enRssiValue = SignalStrengthType.NoSignal;
                         enCurrentRSSI = enRssiValue;
                         curNetwork.State = NetworkStateType.Available;
                         curNetwork.TypeOfNetwork = NetworkType.Universal;
@@ -98,7 +98,7 @@ namespace CyreZo
                       ((Gen25Network)curNetwork).Name = "";
                       ((Gen25Network)curNetwork).MNC = "";
                       ((Gen25Network)curNetwork).MCC = "";
-                      ((Gen25Network)((Gen3Network)curNetwork)).SignalStrength = enRssiValue = SignalStrengthType.NoSignal;
+                      ((Gen25Network)curNetwork).SignalStrength = enRssiValue = SignalStrengthType.NoSignal;
                       enCurrentRSSI = enRssiValue;
                       curNetwork.State = NetworkStateType.NotConnected;
                       onNetworkStateChanged(10603, "Network unavailable.", curNetwork.State);
@@ -127,7 +127,7 @@ namespace CyreZo
                       bugHandler.Log("Signal Strength type :" + enRssiValue.ToString());
                       if (enCurrentRSSI != enRssiValue) {
                         enCurrentRSSI = enRssiValue;
-                        ((Gen25Network)((Gen3Network)curNetwork)).SignalStrength = enCurrentRSSI;
+                        ((Gen25Network)curNetwork).SignalStrength = enCurrentRSSI;
                         onSignalStrengthChanged(enCurrentRSSI);
                       }
                     }
@@ -783,16 +783,16 @@ namespace CyreZo
               // Each cached field is filled only while it is empty, so later refreshes keep the
               // first values read.
               if (strManufacturer == null || strManufacturer == string.Empty) strManufacturer = HwdInfo.hardware_manufacturer;
-              if (strModelId == null || strModelId == string.Empty) if (rCode == SWI_RCODE.SWI_RCODE_OK) strModelId = HwdInfo.hardware_driverVersion; else strModelId = "";
-              if (strRevId == null || strRevId == string.Empty) if (rCode == SWI_RCODE.SWI_RCODE_OK) strRevId = HwdInfo.hardware_firmwareVersion; else strRevId = "";
-              if (strSerialNo == null || strSerialNo == string.Empty) if (rCode == SWI_RCODE.SWI_RCODE_OK) strSerialNo = HwdInfo.hardware_imsiNumber; else strSerialNo = "";
+              if (strModelId == null || strModelId == string.Empty) strModelId = HwdInfo.hardware_driverVersion;
+              if (strRevId == null || strRevId == string.Empty) strRevId = HwdInfo.hardware_firmwareVersion;
+              if (strSerialNo == null || strSerialNo == string.Empty) strSerialNo = HwdInfo.hardware_imsiNumber;
 
               device.Name = HwdInfo.hardware_deviceName.ToString();
               device.DescriptiveName = HwdInfo.hardware_deviceDescName;
               ((PCCardModem)device).IMEINo = strSerialNo;
-              ((HardwareDevice)(PCCardModem)device).Driver = strModelId;
-              ((HardwareDevice)(PCCardModem)device).Manufacturer = strManufacturer;
-              ((HardwareDevice)(PCCardModem)device).Firmware = strRevId;
+              device.Driver = strModelId;
+              device.Manufacturer = strManufacturer;
+              device.Firmware = strRevId;
             }
           }
         }
