@@ -341,13 +341,10 @@ namespace CyreZo
     /// </summary>
     private NetworkInfo getNetworkInfo() {
       NetworkInfo returnResult = new NetworkInfo();
-      bool objectLocked = false;
       try {
         Monitor.Enter(this);
         try {
           #region while objectLocked in progress
-
-          objectLocked = true;
 
           rCode = Sierra580Methods.GetNetworkInfo(ref returnResult);
           if (rCode == SWI_RCODE.SWI_RCODE_OK) {

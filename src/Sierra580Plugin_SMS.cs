@@ -8,8 +8,6 @@ namespace CyreZo
 	{
 		public bool DeleteSMS(int index)
 		{
-			bool returnResult = false;
-
 			throw new CyreZo.ZMException(50401, "Delete SMS not implemented.");
 		}
 
@@ -17,9 +15,7 @@ namespace CyreZo
 		{
 			get
 			{
-				SMSSettings returnResult = new SMSSettings();
-
-				return returnResult;
+				return new SMSSettings();
 			}
 			set
 			{
@@ -115,8 +111,6 @@ namespace CyreZo
 
 		int CyreZo.ISMS.SendSMS(string newSMS)
 		{
-			int returnVal = 0;
-
 			throw new CyreZo.ZMException(50401, "Not implemented.");
 		}
 
@@ -184,7 +178,8 @@ namespace CyreZo
               string strMsgTimeStamp = swi_messages[i].sms_date + swi_messages[i].sms_time;
               // Milliseconds and ticks are dropped by rebuilding the value from its year through
               // second parts.
-              returnResult[i].DateTimeStamp = new DateTime(Convert.ToDateTime(strMsgTimeStamp).Year, Convert.ToDateTime(strMsgTimeStamp).Month, Convert.ToDateTime(strMsgTimeStamp).Day, Convert.ToDateTime(strMsgTimeStamp).Hour, Convert.ToDateTime(strMsgTimeStamp).Minute, Convert.ToDateTime(strMsgTimeStamp).Second);
+              DateTime msgTimeStamp = Convert.ToDateTime(strMsgTimeStamp);
+              returnResult[i].DateTimeStamp = new DateTime(msgTimeStamp.Year, msgTimeStamp.Month, msgTimeStamp.Day, msgTimeStamp.Hour, msgTimeStamp.Minute, msgTimeStamp.Second);
               returnResult[i].SMS_FirstOctet = new FirstOctet();
               returnResult[i].SMS_FirstOctet.SMSDeliver = true;
               returnResult[i].SMS_DataCodingScheme = new DataCodingScheme();
