@@ -18,7 +18,7 @@ namespace CyreZo
     private Network[] foundNetworks;
 
     private string strManufacturer;
-    private string strModelId;
+    private string strDriverVersion;
     private string strRevId;
     private string strSerialNo;
 
@@ -780,14 +780,14 @@ namespace CyreZo
               // Each cached field is filled only while it is empty, so later refreshes keep the
               // first values read.
               if (strManufacturer == null || strManufacturer == string.Empty) strManufacturer = HwdInfo.hardware_manufacturer;
-              if (strModelId == null || strModelId == string.Empty) strModelId = HwdInfo.hardware_driverVersion;
+              if (strDriverVersion == null || strDriverVersion == string.Empty) strDriverVersion = HwdInfo.hardware_driverVersion;
               if (strRevId == null || strRevId == string.Empty) strRevId = HwdInfo.hardware_firmwareVersion;
               if (strSerialNo == null || strSerialNo == string.Empty) strSerialNo = HwdInfo.hardware_imsiNumber;
 
               device.Name = HwdInfo.hardware_deviceName.ToString();
               device.DescriptiveName = HwdInfo.hardware_deviceDescName;
               ((PCCardModem)device).IMEINo = strSerialNo;
-              device.Driver = strModelId;
+              device.Driver = strDriverVersion;
               device.Manufacturer = strManufacturer;
               device.Firmware = strRevId;
             }
@@ -1019,10 +1019,10 @@ namespace CyreZo
     }
 
     public HardwareInfo getHardwareInfo() {
-      var hwnfo = new HardwareInfo();
+      var hwInfo = new HardwareInfo();
 
       try {
-        rCode = Sierra580Methods.GetHardwareInfo(ref hwnfo);
+        rCode = Sierra580Methods.GetHardwareInfo(ref hwInfo);
         if (rCode == SWI_RCODE.SWI_RCODE_OK) {
           bugHandler.Log("Hardware Information Succesfuly Retrieved .");
         }
@@ -1031,7 +1031,7 @@ namespace CyreZo
         // Ignore
       }
 
-      return hwnfo;
+      return hwInfo;
 
     }
 
