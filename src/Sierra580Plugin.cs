@@ -675,9 +675,7 @@ namespace CyreZo
         #region Terminate thread
 
         try {
-          // stopThread runs only when the thread is not in the Running state. A thread blocked in
-          // Sleep or a wait reports a different state, so the flag may still be set to stop it.
-          if ((thrdSierra580.ThreadState & ThreadState.Running) == 0) stopThread();
+          stopThread();
           if (connected) rasCon.Dispose();
           if ((thrdSierra580.ThreadState & ThreadState.Unstarted) != ThreadState.Unstarted) {
             shutdownDevice.Set();
