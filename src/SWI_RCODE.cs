@@ -1,16 +1,14 @@
-using System.Collections.Generic;
-
 namespace CyreZo
 {
    /// <summary>
    /// Values must match the driver's numeric result codes exactly; zero alone means success.
+   /// Codes below 100 are general results shared by all subsystems. Each subsystem owns a numeric
+   /// block, so a new code must stay inside its group's range. Gaps between blocks are unassigned;
+   /// a code there maps to no named member.
    /// </summary>
    public enum SWI_RCODE : int
    {
       SWI_RCODE_OK                            = 0,
-      /// <summary>
-      /// Codes below 100 are general results shared by all subsystems.
-      /// </summary>
       SWI_RCODE_NOT_SUP                       = 1,
       SWI_RCODE_SMALL_BUF                     = 2,
       SWI_RCODE_CLOSED                        = 3,
@@ -24,9 +22,6 @@ namespace CyreZo
 
       /* CNS specific return codes (starting at 100) */
       SWI_RCODE_CNS_FAILED                    = 100,
-      /// <summary>
-      /// Each subsystem owns a numeric block, so a new code must stay inside its group's range.
-      /// </summary>
       SWI_RCODE_CNS_OPERATION_ID_INVALID      = 101,
       SWI_RCODE_CNS_OBJECT_ID_INVALID         = 102,
       SWI_RCODE_CNS_UNEXPECTED_NOTIFICATION   = 103,
@@ -49,11 +44,11 @@ namespace CyreZo
       SWI_RCODE_CWE_CALLBACK_FAILURE          = 204,
 
       /* OID specific return codes (starting at 205) */
-      SWI_RCODE_OID_BUFFER_ID_INVALID         = 205,
       /// <summary>
       /// The OID block starts at 205, directly after the CWE block's last value, 204, so CWE has no
       /// spare values.
       /// </summary>
+      SWI_RCODE_OID_BUFFER_ID_INVALID         = 205,
       SWI_RCODE_OID_FAILED                    = 206,
       SWI_RCODE_OID_UNEXPECTED_NOTIFICATION   = 207,
       SWI_RCODE_OID_ILLEGAL_NOTIFICATION      = 208,
@@ -61,9 +56,6 @@ namespace CyreZo
 
       /* Link specific return codes (starting 350) */
       SWI_RCODE_LINK_FAILED                   = 350,
-      /// <summary>
-      /// Gaps between blocks are unassigned; a code there maps to no named member.
-      /// </summary>
       SWI_RCODE_LINK_MSG_ID_INVALID           = 351,
       SWI_RCODE_LINK_NO_PENDING_DATA          = 352,
       SWI_RCODE_PORT_OPEN_FAIL                = 353,

@@ -3,6 +3,7 @@ namespace CyreZo
    /// <summary>
    /// Constants that represent the different Sierra Wireless devices that can be connected
    ///	to an Aircard API application.
+   /// Values are the driver's device identifiers and must not be renumbered.
    /// </summary>
    public enum SWI_TYPE_AirCard_EX : int
    {
@@ -10,9 +11,6 @@ namespace CyreZo
       /// Zero means no device is present.
       /// </summary>
       SWI_AIRCARD_None     = 0,
-      /// <summary>
-      /// Values are the driver's device identifiers and must not be renumbered.
-      /// </summary>
       SWI_AIRCARD_AC710    = 1,
       SWI_AIRCARD_MP750    = 2,
       SWI_AIRCARD_AC750    = 3,

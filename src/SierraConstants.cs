@@ -6,15 +6,13 @@ namespace CyreZo
     /// <summary>
     /// Consolidation of all Marshalling related constants used with Sierra 580
     /// Includes members from PassThruTypes.h and SwiSDKDefines.h
+    /// These sizes must match the native headers exactly; any mismatch shifts every field after
+    /// it in a marshalled structure.
     /// </summary>
     public class SierraConstants
     {
-        //PassTrhruTypes.h
+        //PassThruTypes.h
         public const int LENGTH_MaxPPPString = 33;
-        /// <summary>
-        /// These sizes must match the native headers exactly; any mismatch shifts every field after
-        /// it in a marshalled structure.
-        /// </summary>
         public const int LENGTH_DebugFormatString = 40;
         public const int LENGTH_DebugFileName = 13;
         public const int LENGTH_MaxDebugString = 201;
