@@ -844,7 +844,7 @@ namespace CyreZo
       }
       catch (Exception ex) {
         bugHandler.Log(ex, "CyreZo");
-        throw new CyreZo.ConnectionException(10205, "Cannot disconnect.", ex);
+        throw new ConnectionException(10205, "Cannot disconnect.", ex);
       }
       finally {
         Monitor.Enter(this);
@@ -897,7 +897,7 @@ namespace CyreZo
         onConnectionStateChanged(10202, "Connected.");
       }
       catch (Exception ex) {
-        throw new CyreZo.ConnectionException(10203, "Cannot connect.", ex);
+        throw new ConnectionException(10203, "Cannot connect.", ex);
       }
       finally {
         Monitor.Enter(this);
@@ -925,7 +925,7 @@ namespace CyreZo
         return curNetwork.State;
       }
       set {
-        throw new CyreZo.ZMException(10601, "Not implemented.");
+        throw new ZMException(10601, "Not implemented.");
       }
     }
 

@@ -8,7 +8,7 @@ namespace CyreZo
 	{
 		public bool DeleteSMS(int index)
 		{
-			throw new CyreZo.ZMException(50401, "Delete SMS not implemented.");
+			throw new ZMException(50401, "Delete SMS not implemented.");
 		}
 
 		public SMSSettings Settings
@@ -42,7 +42,7 @@ namespace CyreZo
 		/// </summary>
 		/// <param name="newMessage">Message to send.</param>
 		/// <returns>Returns 1 on success, otherwise 0.</returns>
-		public int SendSMS(CyreZo.SMSInfo newMessage)
+		public int SendSMS(SMSInfo newMessage)
 		{
 			int returnVal = 0;
 			SmsInfo s_newMessage = new SmsInfo();
@@ -109,9 +109,9 @@ namespace CyreZo
 			return returnVal;
 		}
 
-		int CyreZo.ISMS.SendSMS(string newSMS)
+		int ISMS.SendSMS(string newSMS)
 		{
-			throw new CyreZo.ZMException(50401, "Not implemented.");
+			throw new ZMException(50401, "Not implemented.");
 		}
 
     /// <summary>
@@ -119,7 +119,7 @@ namespace CyreZo
     /// converted. Returns null when there are no messages, when a call fails, or when any exception
     /// occurs.
     /// </summary>
-    public CyreZo.SMSInfo[] ReadAllSMS(SMSFlag flagValue) {
+    public SMSInfo[] ReadAllSMS(SMSFlag flagValue) {
       SMSInfo[] returnResult = null;
       SmsInfo[] swi_messages = null ;
       uint intTotMsgs = 0;
